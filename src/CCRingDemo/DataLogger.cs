@@ -9,13 +9,14 @@ namespace CCRing_Demo
     {
         private static readonly Dispatcher _logDispatcher = new Dispatcher(1,
                                                     ThreadPriority.Normal,
-                                                    false,
+                                                    true,
                                             "LogPool");
         
         private static readonly Port<string> _logPort = new Port<string>();
         private static DispatcherQueue _logDispatcherQueue;
 
         private static string _logFileName;
+        private static int _pendingMessages;
         private static void Init()
         {
 
@@ -33,11 +34,13 @@ namespace CCRing_Demo
             {
                 sw.WriteLine("[{0:HH:mm:ss tt}] {1}", DateTime.Now, messageString);
             }
+            Interlocked.Decrement(ref _pendingMessages);
         }
 
         public static void Log(string messageString)
         {
             if (string.IsNullOrEmpty(_logFileName)) Init();
+            Interlocked.Increment(ref _pendingMessages);
             _logPort.Post(messageString);
         }
 
@@ -46,7 +49,8 @@ namespace CCRing_Demo
             get
             {
                 return (_logDispatcher.PendingTaskCount > 0
-                        || _logPort.ItemCount > 0);
+                        || _logPort.ItemCount > 0
+                        || _pendingMessages > 0);
             }
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for Microsoft's CCR, which no registry serves.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Threading;
 
@@ -7,38 +8,26 @@ namespace Microsoft.Ccr.Core
 {
     public class Dispatcher
     {
-        private readonly Queue<Action> _tasks = new Queue<Action>();
-        private readonly int _threadCount;
-        private readonly Func<Thread> _newThread;
+        private readonly BlockingCollection<Action> _tasks = new BlockingCollection<Action>();
 
         public Dispatcher(int threadCount, ThreadPriority priority, bool background, string name)
         {
-            _threadCount = threadCount;
-            _newThread = () => new Thread(Run) { Priority = priority, IsBackground = background, Name = name };
-        }
-
-        public int PendingTaskCount { get; private set; }
-
-        internal void Enqueue(Action task)
-        {
-            lock (_tasks)
+            for (int i = 0; i < threadCount; i++)
             {
-                _tasks.Enqueue(task);
-                if (++PendingTaskCount <= _threadCount) _newThread().Start();
+                new Thread(Run) { Priority = priority, IsBackground = background, Name = name }.Start();
             }
         }
 
-        // Returns when no task is left: an idle dispatcher keeps no thread.
+        // Counts the tasks that wait for a thread, not the one running.
+        public int PendingTaskCount => _tasks.Count;
+
+        internal void Enqueue(Action task) => _tasks.Add(task);
+
         private void Run()
         {
-            for (Action task = null; ; task())
+            foreach (Action task in _tasks.GetConsumingEnumerable())
             {
-                lock (_tasks)
-                {
-                    if (task != null) PendingTaskCount--;
-                    if (_tasks.Count == 0) return;
-                    task = _tasks.Dequeue();
-                }
+                task();
             }
         }
     }
