@@ -9,7 +9,7 @@ namespace CCRing_Demo
     public class DataLoggerTests
     {
         [Fact]
-        public void ProgramLogsInOrderAndLogAfterStopStartsAgain()
+        public void ProgramLogsInOrderAndEndsAndLogAfterStopStartsAgain()
         {
             Directory.SetCurrentDirectory(Directory.CreateTempSubdirectory().FullName);
             typeof(DataLogger).Assembly.EntryPoint.Invoke(null, new object[1]);
